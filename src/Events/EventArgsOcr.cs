@@ -1,0 +1,4 @@
+namespace DalreFen.Core.Events
+{
+    public delegate void OcrEventHandler(object sender, OcrEvent e);
+}

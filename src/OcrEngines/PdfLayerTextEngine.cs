@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Text;
+using DalreFen.Core.Interfaces;
+using DalreFen.Core.Items;
+using UglyToad.PdfPig;
+using UglyToad.PdfPig.Content;
+
+namespace DalreFen.Core.OcrEngines
+{
+    public class PdfLayerTextEngine : BaseOcrClass, IOcr
+    {
+        public override OcrEngine VersionOCR => OcrEngine.PdfLayerText;
+
+        public void Dispose()
+        {
+        }
+
+        public string GetTextResult(System.Drawing.Image img)
+        {
+            return ReadPdfFile(new InvoiceItem(img, "", Languages.POLSKI)).ResultTXT;
+        }
+
+        public string GetTextResult(string img_file)
+        {
+            return ReadPdfFile(new InvoiceItem(img_file, img_file, Languages.POLSKI)).ResultTXT;
+        }
+
+        public override void Init()
+        {
+            this.MultiThreadOcr = false;
+            this.onlyPdf = true;
+        }
+
+        protected override OcrOutputItem ReadPdfFile(InvoiceItem ocrItem, OcrParamFlag p = OcrParamFlag.Null, params Languages[] lang)
+        {
+            base.ReadPdfFile(ocrItem, p, lang);
+
+            OcrOutputItem result = new OcrOutputItem();
+            try
+            {
+                using (var document = PdfDocument.Open(ocrItem.PdfFileName))
+                {
+                    int pgNo = 0;
+
+                    foreach (var page in document.GetPages())
+                    {
+                        pgNo++;
+
+                        var list1 = GetWords(page);
+                        if (list1.Count() == 0)
+                            continue;
+
+                        var dict = GroupWord(list1.ToList());
+
+                        int row = 0;
+                        foreach (var dictItem in dict)
+                        {
+                            var words = dictItem.Value.OrderBy(x => x.BoundingBox.Left).ToArray();
+                            string totalText = JoinWords(words);
+
+                            var line = new DocItems.LineItem(totalText, row, 0, pgNo);
+                            result.AllLines.Add(line);
+
+                            foreach (var w in words)
+                            {
+                                int conf = 100;
+                                int wi = Convert.ToInt32(w.BoundingBox.Width);
+                                int he = Convert.ToInt32(w.BoundingBox.Height);
+                                int l = Convert.ToInt32(w.BoundingBox.Left);
+                                int t = Convert.ToInt32(page.Height - w.BoundingBox.Top);
+
+                                DocItems.WordItem wtmp = new DocItems.WordItem(w.Text, l, t, he, wi, conf, 12, 10, row, Convert.ToSingle(page.Width), Convert.ToSingle(page.Height), pgNo, (double)page.Rotation.Value);
+                                line.Words.Add(wtmp);
+                            }
+
+                            row++;
+                        }
+                    }
+                }
+                if (result.AllLines.Count < 1)
+                    throw new Exception("Brak warstwy tekstowej");
+
+                result.AllLines.ForEach(x =>
+                {
+                    result.ResultTXT += x.Text + "\n";
+                });
+            }
+            catch (Exception ex)
+            {
+                result.OK = false;
+                result.ErrorMsg = ex.Message;
+            }
+
+            return result;
+        }
+
+        private static string JoinWords(Word[] listWords)
+        {
+            var sb = new StringBuilder();
+            double lastX = listWords[0].BoundingBox.Right;
+
+
+            for (int i = 0; i < listWords.Length; i++)
+            {
+                var word = listWords[i];
+                var lw = word.Letters.Max(x => x.Width);
+                var mD = word.BoundingBox.Left - lastX;
+                var ee = (int)(mD / lw);
+
+                for (int j = 0; j < ee; j++)
+                {
+                    if (j >= 5)
+                        break;
+
+                    sb.Append(" ");
+                }
+
+                sb.Append(word.Text);
+                sb.Append(" ");
+
+                lastX = word.BoundingBox.Right;
+            }
+            string str = sb.ToString();
+            return str;
+        }
+
+        private IEnumerable<Word> GetWords(Page page)
+        {
+            List<Word> all = new List<Word>();
+            var g = page.Letters.GroupBy(x => x.Location.Y).OrderByDescending(x => x.Key);
+
+            foreach (var gr in g)
+            {
+                if (!gr.Any())
+                {
+                    continue;
+                }
+                var letters = new List<Letter>();
+                var res = new List<Word>();
+                double curX = gr.First().StartBaseLine.X;
+
+                foreach (var letter in gr)
+                {
+                    var sign = ((int)letter.StartBaseLine.X - curX);
+                    curX = (int)letter.EndBaseLine.X;
+
+                    if (letter.Value == " " || (sign > 5 || sign < -5))
+                    {
+                        if (letters.Count > 0)
+                        {
+                            var w = new Word(letters);
+                            res.Add(w);
+                            letters = new List<Letter>();
+                        }
+                    }
+
+                    if (letter.Value != " ")
+                        letters.Add(letter);
+                }
+
+                if (letters.Count > 0)
+                {
+                    var w = new Word(letters);
+                    res.Add(w);
+                }
+
+                var rr = ClearLine(res);
+
+                all.AddRange(rr);
+            }
+            return all;
+        }
+
+        private List<Word> ClearLine(List<Word> words)
+        {
+            var rr = new List<Word>();
+            if (words.Count == 0)
+                return rr;
+
+            var wordsTmp = words.OrderBy(x => x.BoundingBox.BottomLeft.X).ToArray();
+            rr.Add(wordsTmp[0]);
+
+            for (int i = 1; i < wordsTmp.Length; i++)
+            {
+                var _w1 = wordsTmp[i - 1];
+                var _w2 = wordsTmp[i];
+
+                var x1 = _w1.BoundingBox.BottomRight.X;
+                var x2 = _w2.BoundingBox.BottomLeft.X;
+
+                if (_w1.Text.Equals(_w2.Text) && x1 > x2)
+                    continue;
+
+                rr.Add(_w2);
+            }
+            return rr;
+        }
+
+        protected Dictionary<int, List<Word>> GroupWord(List<Word> list1)
+        {
+            if (list1 == null || list1.Count == 0)
+                return new Dictionary<int, List<Word>>();
+
+            var dict = new Dictionary<int, List<Word>>();
+            double f = 0;
+            for (int i = 0; i < list1.Count; i++)
+            {
+                double b = list1[i].BoundingBox.Bottom;
+                double a = b - f;
+
+                if ((a > -5 && a < 5) == false)
+                    f = b;
+                else
+                    b = f;
+
+                AddWord(dict, b, list1[i]);
+            }
+
+            return dict;
+        }
+
+        private void AddWord(Dictionary<int, List<Word>> dict, double index, Word word)
+        {
+            int _index = Convert.ToInt32(index);
+            var words = CheckWord(word);
+
+            List<Word> list;
+            if (dict.TryGetValue(_index, out list))
+                list.AddRange(words);
+            else
+                dict.Add(_index, words);
+        }
+
+        private List<Word> CheckWord(Word word)
+        {
+            List<Word> list = new List<Word>();
+            List<Letter> letters = new List<Letter>();
+
+            double _love = word.Letters.First().StartBaseLine.X;
+            foreach (var l in word.Letters)
+            {
+                var xxx = l.StartBaseLine.X - _love;
+                if (xxx > 1 && letters.Count > 0)
+                {
+                    list.Add(new Word(letters.ToArray()));
+                    letters.Clear();
+                }
+
+                letters.Add(l);
+                _love = l.EndBaseLine.X;
+            }
+            list.Add(new Word(letters.ToArray()));
+            return list;
+        }
+    }
+}
