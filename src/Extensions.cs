@@ -25,7 +25,7 @@ namespace DalreFen.Core
             // A single-size geometry keeps the aspect ratio, so 7000x5000 with a limit of 3500
             // becomes 3500x2500.
             if (image.Height > maxWH || image.Width > maxWH)
-                image.Scale(new MagickGeometry(maxWH));
+                image.Scale(new MagickGeometry((uint)maxWH));
         }
 
         public static string JpgToTiff(string file)

@@ -3,7 +3,6 @@
  * string, so "12,50 zł!" becomes "12,50 zł", and an empty string gives an empty result.
  */
 using Common.Functions;
-using DalreFen.Core.OcrEngines.Types;
 using System;
 using System.Linq;
 using System.Text;

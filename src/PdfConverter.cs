@@ -123,8 +123,8 @@ namespace DalreFen.Core
                 PdfConvertResult.InvoiceItems.Add(
                     new InvoiceItem(temp_image, this.file, langs)
                     {
-                        Width = image.Width,
-                        Height = image.Height,
+                        Width = (int)image.Width,
+                        Height = (int)image.Height,
                         Rotate = pageRotate,
                         PageNumber = i
                     });

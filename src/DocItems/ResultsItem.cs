@@ -33,7 +33,7 @@ namespace DalreFen.Core.DocItems
         /// <summary>
         /// Tekst Zwraca czyste znaki alfanumeryczne i kropkę, przecinek i ukośnik
         /// </summary>
-        public string ClearText => Common.Functions.GetClearText(this.text).Replace("  "," ");
+        public string ClearText => Functions.GetClearText(this.text).Replace("  "," ");
 
         /// <summary>
         /// Numer kolejny lini w tabeli wszytkich lini

@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Drawing;
 using Common.Functions;
-using DalreFen.Core.OcrEngines.Types;
 using System.Diagnostics;
 using ImageMagick;
 

@@ -73,7 +73,7 @@ namespace DalreFen.Core.OcrEngines
                                 int l = Convert.ToInt32(w.BoundingBox.Left);
                                 int t = Convert.ToInt32(page.Height - w.BoundingBox.Top);
 
-                                DocItems.WordItem wtmp = new DocItems.WordItem(w.Text, l, t, he, wi, conf, 12, 10, row, Convert.ToSingle(page.Width), Convert.ToSingle(page.Height), pgNo, (double)page.Rotation.Value);
+                                DocItems.WordItem wtmp = new DocItems.WordItem(w.Text, l, t, he, wi, conf, 12, 10, row, Convert.ToSingle(page.Width), Convert.ToSingle(page.Height), pgNo, page.Rotation.Value);
                                 line.Words.Add(wtmp);
                             }
 

@@ -4,6 +4,7 @@
  * sharpening.
  */
 using ImageMagick;
+using ImageMagick.Factories;
 using ImageMagick.FredsScripts;
 using DalreFen.Core.Items;
 
@@ -16,7 +17,7 @@ namespace DalreFen.Core.TextCleaner
             using (MagickImage img = new MagickImage(item.ClearImagePath))
             {
                 MagickFactory f = new MagickFactory();
-                var script = new TextCleanerScript<float>(f)
+                var script = new TextCleanerScript<byte>(f)
                 {
                     BackgroundColor = MagickColor.FromRgb(255, 255, 255),
                     SmoothingThreshold = new Percentage(50),
@@ -27,7 +28,7 @@ namespace DalreFen.Core.TextCleaner
                 };
                 // The result goes back to the caller, which in DoConvert writes it as JPEG and
                 // disposes it; the using block disposes the source.
-                IMagickImage<float> result = script.Execute(img);
+                IMagickImage<byte> result = script.Execute(img);
                 return result;
             }
         }
