@@ -228,9 +228,7 @@ namespace DalreFen.Core.OcrEngines
                 result.IsError = true;
                 result.Error = $"Błąd [RecognizeImage] - {ex.ToErrorMsg()}";
             }
-            // After an exception the method returns null, so the error text reaches callers only
-            // through the OcrEvent raised above.
-            return null;
+            return result;
         }
 
         /// <summary>

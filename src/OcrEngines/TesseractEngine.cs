@@ -37,11 +37,11 @@ namespace DalreFen.Core.OcrEngines
 
         public string GetTextResult(Image img)
         {
-            string tmpFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".tiff");
+            string tmpFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".bmp");
 
-            img.Save(tmpFile, ImageFormat.Tiff);
+            img.Save(tmpFile, ImageFormat.Bmp);
 
-            var wynik = ReadPdfFile(new InvoiceItem(tmpFile, tmpFile, Languages.POLSKI), OcrParamFlag.Blok, Languages.POLSKI);
+            var wynik = ReadPdfFile(new InvoiceItem(tmpFile, tmpFile, Languages.POLSKI) { OcrBaseImage = true }, OcrParamFlag.Blok, Languages.POLSKI);
 
             File.Delete(tmpFile);
 
@@ -163,7 +163,7 @@ namespace DalreFen.Core.OcrEngines
 
             int row = 0;
             List<DocItems.LineItem> lines = new List<DocItems.LineItem>();
-            DocItems.LineItem lineTmp = new DocItems.LineItem();
+            DocItems.LineItem lineTmp = new DocItems.LineItem() { PageNumber = pageNr };
 
             foreach (TessTsvItem word in list)
             {
@@ -174,10 +174,10 @@ namespace DalreFen.Core.OcrEngines
                 if (word.Top > num)
                 {
                     lines.Add(lineTmp);
+                    row++;
                     lineTmp = new DocItems.LineItem() { PageNumber = pageNr, LineNumer = row };
                     item = word;
                     num = word.Top + word.Height;
-                    row++;
                 }
 
                 lineTmp.AddWord(tmp);
@@ -187,7 +187,7 @@ namespace DalreFen.Core.OcrEngines
                 lines.Add(lineTmp);
 
             ocrResult.AllLines = lines;
-            ocrResult.ResultTXT = String.Join("\n", lines.Select(z => z.Text));
+            ocrResult.ResultTXT = String.Join("\n", lines.Select(z => z.Text)) + "\n";
         }
     }
 }
