@@ -1,8 +1,9 @@
 /*
  * Copies a sequence into a set, shrinks an ImageMagick image only when a side exceeds a limit, and
- * rewrites an image file as TIFF beside it.
+ * rewrites an image file as TIFF beside it, unless it is one already.
  */
 using ImageMagick;
+using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -30,9 +31,12 @@ namespace DalreFen.Core
 
         public static string JpgToTiff(string file)
         {
-            var image = new MagickImage(file);
             string res_file = Path.ChangeExtension(file, "tif");
-            image.Write(res_file, MagickFormat.Tif);
+            // A file that is already a TIFF is handed back as it is, not written over.
+            if (string.Equals(res_file, file, StringComparison.OrdinalIgnoreCase))
+                return file;
+            using (var image = new MagickImage(file))
+                image.Write(res_file, MagickFormat.Tif);
             return res_file;
         }
     }

@@ -18,8 +18,8 @@ namespace DalreFen.Core
         /// </summary>
         public static void EnhanceImageQualityEmguCV(this InvoiceItem item, string destFile)
         {
-            var image_bw = new Mat(item.ClearImagePath, ImreadModes.Grayscale);
-            var bwImg = new Mat();
+            using var image_bw = new Mat(item.ClearImagePath, ImreadModes.Grayscale);
+            using var bwImg = new Mat();
             // A pixel becomes 255 when it is brighter than the Gaussian-weighted mean of its 45x45
             // neighbourhood minus 9, otherwise 0; the block size must be odd.
             Cv2.AdaptiveThreshold(
@@ -48,8 +48,11 @@ namespace DalreFen.Core
             float sharpenFilterFactor = 3f;
             // Unsharp mask: the result is 4 times the image minus 3 times its blur, so edges gain
             // contrast and 8-bit values clip to 0 or 255.
-            var sharpenimage = (1f + sharpenFilterFactor) * mat - sharpenFilterFactor * blurimage;
-            sharpenimage.ToMat().CopyTo(mat);
+            using var scaledImage = (1f + sharpenFilterFactor) * mat;
+            using var scaledBlur = sharpenFilterFactor * blurimage;
+            using var sharpenimage = scaledImage - scaledBlur;
+            using (var sharpenMat = sharpenimage.ToMat())
+                sharpenMat.CopyTo(mat);
             blurimage.Release();
         }
     }

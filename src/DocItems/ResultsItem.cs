@@ -119,7 +119,9 @@ namespace DalreFen.Core.DocItems
 
         public object Clone()
         {
-            return this.MemberwiseClone();
+            var clone = (LineItem)this.MemberwiseClone();
+            clone.Words = new List<WordItem>(this.Words);
+            return clone;
         }
     }
     /// <summary>

@@ -22,7 +22,7 @@ namespace DalreFen.Core.Items
         {
             var w = AllLines.SelectMany(c => c.Words).ToList();
             double v = w.Sum(x => x.WordQuality);
-            return v / w.Count;
+            return w.Count > 0 ? v / w.Count : 0;
         }
     }
 }

@@ -81,14 +81,16 @@ namespace DalreFen.Core.OcrEngines
 
         /// <summary>
         /// Saves the image under TmpDir with a GUID-based .tif name so that the file-based overload
-        /// can inspect it from disk.
+        /// can inspect it from disk, then deletes it.
         /// </summary>
         public int GetImageRotate(System.Drawing.Image img)
         {
 
             string tmpImg = Path.Combine(TmpDir, Guid.NewGuid().ToString() + ".tif");
             img.Save(tmpImg);
-            return GetImageRotate(tmpImg);
+            int rotate = GetImageRotate(tmpImg);
+            File.Delete(tmpImg);
+            return rotate;
         }
 
         /// <summary>
@@ -178,14 +180,16 @@ namespace DalreFen.Core.OcrEngines
                 }
 
                 List<string> errors = new List<string>();
+                int readPages = disctResultOcr.Count;
 
 
                 // Iterating the input list rather than the dictionary restores page order after
-                // parallel reads; pages with no stored result are skipped silently.
+                // parallel reads; each stored result is merged once, so pages with no stored result,
+                // or sharing the path of a merged one, are skipped silently.
                 foreach (var item in items)
                 {
                     OcrOutputItem oo;
-                    if (!disctResultOcr.TryGetValue(item.ImageToOcr, out oo))
+                    if (!disctResultOcr.TryRemove(item.ImageToOcr, out oo))
                     {
                         continue;
                     }
@@ -210,9 +214,9 @@ namespace DalreFen.Core.OcrEngines
                     }
                 }
 
-                // The combined message is set when every page failed or more than one did; with 1
-                // of 3 pages failing only IsError is true, with 2 of 3 Error is filled as well.
-                if (errors.Count == items.Count || errors.Count > 1)
+                // The combined message is set when every page read failed or more than one did; with
+                // 1 of 3 pages failing only IsError is true, with 2 of 3 Error is filled as well.
+                if (errors.Count == readPages || errors.Count > 1)
                 {
                     result.Error = $"Błąd stron {string.Join("\n", errors)}";
                     result.IsError = true;

@@ -21,12 +21,20 @@ namespace DalreFen.Core.OcrEngines
 
         public string GetTextResult(System.Drawing.Image img)
         {
-            return ReadPdfFile(new InvoiceItem(img, "", Languages.POLSKI)).ResultTXT;
+            var wynik = ReadPdfFile(new InvoiceItem(img, "", Languages.POLSKI));
+            if (!wynik.OK)
+                throw new Exception(wynik.ErrorMsg);
+
+            return wynik.ResultTXT;
         }
 
         public string GetTextResult(string img_file)
         {
-            return ReadPdfFile(new InvoiceItem(img_file, img_file, Languages.POLSKI)).ResultTXT;
+            var wynik = ReadPdfFile(new InvoiceItem(img_file, img_file, Languages.POLSKI));
+            if (!wynik.OK)
+                throw new Exception(wynik.ErrorMsg);
+
+            return wynik.ResultTXT;
         }
 
         public override void Init()

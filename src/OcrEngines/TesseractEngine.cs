@@ -96,7 +96,7 @@ namespace DalreFen.Core.OcrEngines
                     Arguments = exeParameter,
                 };
 
-                var process = Process.Start(ProcessInfo);
+                using var process = Process.Start(ProcessInfo);
                 process.WaitForExit();
 
                 if (process.ExitCode != 0)
@@ -121,7 +121,8 @@ namespace DalreFen.Core.OcrEngines
                         File.Delete(tmpOutFile + "." + f);
                 }
 
-                File.Delete(imageToOcr);
+                if (imageToOcr != ocrItem.ImageToOcr)
+                    File.Delete(imageToOcr);
             }
 
             return result;

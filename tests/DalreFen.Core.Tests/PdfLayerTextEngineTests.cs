@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using DalreFen.Core.OcrEngines;
@@ -16,6 +17,8 @@ namespace DalreFen.Core.Tests
             using (var conv = new PdfConverter(TestPdf.Make(dir), 72, engine))
             {
                 conv.Init(Path.Combine(dir, "tmp"));
+                // Before DoConvert every page has the same empty OCR path; the text comes once.
+                Assert.Equal(5, engine.RecognizeImage(conv.PdfConvertResult.InvoiceItems, OcrParamFlag.Blok).Lines.Count);
                 conv.DoConvert();
                 var res = engine.RecognizeImage(conv.PdfConvertResult.InvoiceItems, OcrParamFlag.Blok);
 
@@ -41,14 +44,20 @@ namespace DalreFen.Core.Tests
         }
 
         [Fact]
-        public void RecognizeImage_PdfWithoutText_IsError()
+        public void PdfWithoutText_IsError()
         {
             var engine = new PdfLayerTextEngine();
-            var item = new Items.InvoiceItem("", TestPdf.Make(dir, withText: false));
-            var res = engine.RecognizeImage(new() { item }, OcrParamFlag.Blok);
+            string skan = TestPdf.Make(dir, withText: false);
+            using (var conv = new PdfConverter(skan, 72, engine))
+            {
+                conv.Init(Path.Combine(dir, "tmp"));
+                conv.DoConvert();
+                var res = engine.RecognizeImage(conv.PdfConvertResult.InvoiceItems, OcrParamFlag.Blok);
 
-            Assert.True(res.IsError);
-            Assert.Contains("Brak warstwy tekstowej", res.Error);
+                Assert.True(res.IsError);
+                Assert.Contains("Brak warstwy tekstowej", res.Error);
+            }
+            Assert.Equal("Brak warstwy tekstowej", Assert.Throws<Exception>(() => engine.GetTextResult(skan)).Message);
         }
     }
 }

@@ -62,6 +62,13 @@ namespace DalreFen.Core.Tests
                 string page = conv.PdfConvertResult.InvoiceItems[1].ClearImagePath;
                 Assert.Contains("Termin", engine.GetTextResult(page));
 
+                // A TIFF is read in place and stays the caller's file.
+                string tif = Path.ChangeExtension(page, "tif");
+                using (var m = new ImageMagick.MagickImage(page))
+                    m.Write(tif);
+                Assert.Contains("Termin", engine.GetTextResult(tif));
+                Assert.True(File.Exists(tif));
+
                 // libgdiplus decodes JPEG with the libjpeg that OpenCV's native runtime, once loaded
                 // by another test, puts in its place, so the page goes to System.Drawing as BMP.
                 string bmp = Path.ChangeExtension(page, "bmp");
