@@ -58,11 +58,11 @@ namespace DalreFen.Core.OcrEngines
                     {
                         pgNo++;
 
-                        var list1 = GetWords(page);
-                        if (list1.Count() == 0)
+                        var pageWords = GetWords(page);
+                        if (pageWords.Count() == 0)
                             continue;
 
-                        var dict = GroupWord(list1.ToList());
+                        var dict = GroupWord(pageWords.ToList());
 
                         int row = 0;
                         foreach (var dictItem in dict)
@@ -115,11 +115,11 @@ namespace DalreFen.Core.OcrEngines
             for (int i = 0; i < listWords.Length; i++)
             {
                 var word = listWords[i];
-                var lw = word.Letters.Max(x => x.Width);
-                var mD = word.BoundingBox.Left - lastX;
-                var ee = (int)(mD / lw);
+                var letterWidth = word.Letters.Max(x => x.Width);
+                var gap = word.BoundingBox.Left - lastX;
+                var spaces = (int)(gap / letterWidth);
 
-                for (int j = 0; j < ee; j++)
+                for (int j = 0; j < spaces; j++)
                 {
                     if (j >= 5)
                         break;
@@ -132,8 +132,7 @@ namespace DalreFen.Core.OcrEngines
 
                 lastX = word.BoundingBox.Right;
             }
-            string str = sb.ToString();
-            return str;
+            return sb.ToString();
         }
 
         private IEnumerable<Word> GetWords(Page page)
@@ -153,10 +152,10 @@ namespace DalreFen.Core.OcrEngines
 
                 foreach (var letter in gr)
                 {
-                    var sign = ((int)letter.StartBaseLine.X - curX);
+                    var gap = ((int)letter.StartBaseLine.X - curX);
                     curX = (int)letter.EndBaseLine.X;
 
-                    if (letter.Value == " " || (sign > 5 || sign < -5))
+                    if (letter.Value == " " || (gap > 5 || gap < -5))
                     {
                         if (letters.Count > 0)
                         {
@@ -176,21 +175,21 @@ namespace DalreFen.Core.OcrEngines
                     res.Add(w);
                 }
 
-                var rr = ClearLine(res);
+                var lineWords = ClearLine(res);
 
-                all.AddRange(rr);
+                all.AddRange(lineWords);
             }
             return all;
         }
 
         private List<Word> ClearLine(List<Word> words)
         {
-            var rr = new List<Word>();
+            var result = new List<Word>();
             if (words.Count == 0)
-                return rr;
+                return result;
 
             var wordsTmp = words.OrderBy(x => x.BoundingBox.BottomLeft.X).ToArray();
-            rr.Add(wordsTmp[0]);
+            result.Add(wordsTmp[0]);
 
             for (int i = 1; i < wordsTmp.Length; i++)
             {
@@ -203,29 +202,29 @@ namespace DalreFen.Core.OcrEngines
                 if (_w1.Text.Equals(_w2.Text) && x1 > x2)
                     continue;
 
-                rr.Add(_w2);
+                result.Add(_w2);
             }
-            return rr;
+            return result;
         }
 
-        protected Dictionary<int, List<Word>> GroupWord(List<Word> list1)
+        protected Dictionary<int, List<Word>> GroupWord(List<Word> words)
         {
-            if (list1 == null || list1.Count == 0)
+            if (words == null || words.Count == 0)
                 return new Dictionary<int, List<Word>>();
 
             var dict = new Dictionary<int, List<Word>>();
-            double f = 0;
-            for (int i = 0; i < list1.Count; i++)
+            double lineBottom = 0;
+            for (int i = 0; i < words.Count; i++)
             {
-                double b = list1[i].BoundingBox.Bottom;
-                double a = b - f;
+                double bottom = words[i].BoundingBox.Bottom;
+                double distance = bottom - lineBottom;
 
-                if ((a > -5 && a < 5) == false)
-                    f = b;
+                if ((distance > -5 && distance < 5) == false)
+                    lineBottom = bottom;
                 else
-                    b = f;
+                    bottom = lineBottom;
 
-                AddWord(dict, b, list1[i]);
+                AddWord(dict, bottom, words[i]);
             }
 
             return dict;
@@ -248,18 +247,18 @@ namespace DalreFen.Core.OcrEngines
             List<Word> list = new List<Word>();
             List<Letter> letters = new List<Letter>();
 
-            double _love = word.Letters.First().StartBaseLine.X;
+            double lastX = word.Letters.First().StartBaseLine.X;
             foreach (var l in word.Letters)
             {
-                var xxx = l.StartBaseLine.X - _love;
-                if (xxx > 1 && letters.Count > 0)
+                var gap = l.StartBaseLine.X - lastX;
+                if (gap > 1 && letters.Count > 0)
                 {
                     list.Add(new Word(letters.ToArray()));
                     letters.Clear();
                 }
 
                 letters.Add(l);
-                _love = l.EndBaseLine.X;
+                lastX = l.EndBaseLine.X;
             }
             list.Add(new Word(letters.ToArray()));
             return list;
