@@ -85,7 +85,7 @@ namespace DalreFen.Core.OcrEngines
 
                 string exeParameter = "\"" + imageToOcr + "\" \"" + tmpOutFile + "\" " + parameterPSM + " " + parameterLang + " " + String.Join(" ", listOutputFiles);
 
-                ProcessStartInfo ProcessInfo = new ProcessStartInfo
+                ProcessStartInfo processInfo = new ProcessStartInfo
                 {
                     WorkingDirectory = tesseractPath,
                     WindowStyle = ProcessWindowStyle.Hidden,
@@ -96,7 +96,7 @@ namespace DalreFen.Core.OcrEngines
                     Arguments = exeParameter,
                 };
 
-                using var process = Process.Start(ProcessInfo);
+                using var process = Process.Start(processInfo);
                 process.WaitForExit();
 
                 if (process.ExitCode != 0)
@@ -146,9 +146,9 @@ namespace DalreFen.Core.OcrEngines
             using (var reader = new StreamReader(file))
             using (var csv = new CsvReader(reader, config))
             {
-                var registers = csv.GetRecords<TessTsvItem>().ToList();
-                registers = registers.Where(w => w.Conf >= 0 && !String.IsNullOrEmpty(w.Text.Trim(new char[] { ' ', '"' }))).ToList();
-                return registers;
+                var records = csv.GetRecords<TessTsvItem>().ToList();
+                records = records.Where(w => w.Conf >= 0 && !String.IsNullOrEmpty(w.Text.Trim(new char[] { ' ', '"' }))).ToList();
+                return records;
             }
         }
 
@@ -159,8 +159,7 @@ namespace DalreFen.Core.OcrEngines
             if (list.Count == 0)
                 return;
 
-            TessTsvItem item = list[0];
-            int num = item.Top + item.Height;
+            int lineBottom = list[0].Top + list[0].Height;
 
             int row = 0;
             List<DocItems.LineItem> lines = new List<DocItems.LineItem>();
@@ -172,13 +171,12 @@ namespace DalreFen.Core.OcrEngines
 
                 DocItems.WordItem tmp = new DocItems.WordItem(t, word.Left, word.Top, word.Height, word.Width, word.Conf, 12, 8, 0, page_width, page_height, pageNr, page_rotate);
 
-                if (word.Top > num)
+                if (word.Top > lineBottom)
                 {
                     lines.Add(lineTmp);
                     row++;
                     lineTmp = new DocItems.LineItem() { PageNumber = pageNr, LineNumer = row };
-                    item = word;
-                    num = word.Top + word.Height;
+                    lineBottom = word.Top + word.Height;
                 }
 
                 lineTmp.AddWord(tmp);
