@@ -113,12 +113,11 @@ namespace DalreFen.Core
                
 
                 string temp_image = TmpFile("_clear");
-                var t = image.WriteAsync(temp_image, MagickFormat.Jpg);
-                t.Wait();
+                image.WriteAsync(temp_image, MagickFormat.Jpg).Wait();
 
                 // Rotation is detected from the saved file and the rotated image overwrites it;
                 // Width and Height are read afterwards, so a 90 degree turn swaps them.
-                RotateImage(temp_image, (MagickImage)image, MagickFormat.Jpg);
+                RotateImage(temp_image, image, MagickFormat.Jpg);
 
                 PdfConvertResult.InvoiceItems.Add(
                     new InvoiceItem(temp_image, this.file, langs)
@@ -202,15 +201,14 @@ namespace DalreFen.Core
                     {
                         case RodzajFiltrowaniaImg.MagickNET:
                             {
-                                ImageMagick.IMagickImage img = DalreFen.Core.TextCleaner.ImagePreProcessing.EnhanceImageQuality(item);
-                                var t = img.WriteAsync(item.ImagePath, MagickFormat.Jpg);
-                                t.Wait();
+                                IMagickImage img = item.EnhanceImageQuality();
+                                img.WriteAsync(item.ImagePath, MagickFormat.Jpg).Wait();
                                 img.Dispose();
                                 break;
                             }
                         case RodzajFiltrowaniaImg.OpenCV:
                             {
-                                OpenCVExt.EnhanceImageQualityEmguCV(item, item.ImagePath);
+                                item.EnhanceImageQualityEmguCV(item.ImagePath);
                                 break;
                             }
                     }
@@ -233,7 +231,7 @@ namespace DalreFen.Core
         /// <summary>
         /// rotacja obrazka
         /// </summary>
-        private void RotateImage(string tmpImg, MagickImage mi, MagickFormat format)
+        private void RotateImage(string tmpImg, IMagickImage mi, MagickFormat format)
         {
             // Without an engine nothing is detected and pageRotate keeps its last value, which
             // starts at 0.
@@ -282,11 +280,11 @@ namespace DalreFen.Core
         /// <summary>
         /// Nazwa pliku tymczasowego
         /// </summary>
-        private string TmpFile(string surfix = "")
+        private string TmpFile(string suffix = "")
         {
             // A fresh GUID on every call keeps names unique even for the same suffix, e.g.
             // TmpDir/<guid>_clear.jpg.
-            return Path.Combine(TmpDir, string.Format("{0}{1}.jpg", Guid.NewGuid(), surfix));
+            return Path.Combine(TmpDir, string.Format("{0}{1}.jpg", Guid.NewGuid(), suffix));
         }
 
         public void Dispose()
