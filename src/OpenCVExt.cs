@@ -18,12 +18,12 @@ namespace DalreFen.Core
         /// </summary>
         public static void EnhanceImageQualityEmguCV(this InvoiceItem item, string destFile)
         {
-            using var image_bw = new Mat(item.ClearImagePath, ImreadModes.Grayscale);
+            using var image_gray = new Mat(item.ClearImagePath, ImreadModes.Grayscale);
             using var bwImg = new Mat();
             // A pixel becomes 255 when it is brighter than the Gaussian-weighted mean of its 45x45
             // neighbourhood minus 9, otherwise 0; the block size must be odd.
             Cv2.AdaptiveThreshold(
-              image_bw,
+              image_gray,
               bwImg,
               255,
               AdaptiveThresholdTypes.GaussianC, //pod kątem akcentów polskich
