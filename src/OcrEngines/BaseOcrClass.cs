@@ -117,13 +117,13 @@ namespace DalreFen.Core.OcrEngines
         /// first output when two items share a path, and the output is also returned.
         /// </summary>
         protected OcrOutputItem ParseText(
-          ConcurrentDictionary<string, OcrOutputItem> disctResultOcr,
+          ConcurrentDictionary<string, OcrOutputItem> dictResultOcr,
           InvoiceItem ocrItem,
           OcrParamFlag p,
           params Languages[] lang)
         {
             var o = ReadPdfFile(ocrItem, p, lang);
-            disctResultOcr.TryAdd(ocrItem.ImageToOcr, o);
+            dictResultOcr.TryAdd(ocrItem.ImageToOcr, o);
             return o;
         }
 
@@ -141,7 +141,7 @@ namespace DalreFen.Core.OcrEngines
             {
                 OcrEngine = this.VersionOCR
             };
-            ConcurrentDictionary<string, OcrOutputItem> disctResultOcr = new ConcurrentDictionary<string, OcrOutputItem>();
+            ConcurrentDictionary<string, OcrOutputItem> dictResultOcr = new ConcurrentDictionary<string, OcrOutputItem>();
             try
             {
                 // Empty input returns an error result instead of throwing, after notifying
@@ -167,20 +167,20 @@ namespace DalreFen.Core.OcrEngines
                         MaxDegreeOfParallelism = ThreadCount,
                     }, (item) =>
                     {
-                        ParseText(disctResultOcr, item, p, item.Langs.ToArray());
+                        ParseText(dictResultOcr, item, p, item.Langs.ToArray());
                     });
                 }
                 else if (onlyPdf)
                 {
-                    ParseText(disctResultOcr, items[0], p, items[0].Langs.ToArray());
+                    ParseText(dictResultOcr, items[0], p, items[0].Langs.ToArray());
                 }
                 else
                 {
-                    items.ForEach(x => ParseText(disctResultOcr, x, p, x.Langs.ToArray()));
+                    items.ForEach(x => ParseText(dictResultOcr, x, p, x.Langs.ToArray()));
                 }
 
                 List<string> errors = new List<string>();
-                int readPages = disctResultOcr.Count;
+                int readPages = dictResultOcr.Count;
 
 
                 // Iterating the input list rather than the dictionary restores page order after
@@ -189,7 +189,7 @@ namespace DalreFen.Core.OcrEngines
                 foreach (var item in items)
                 {
                     OcrOutputItem oo;
-                    if (!disctResultOcr.TryRemove(item.ImageToOcr, out oo))
+                    if (!dictResultOcr.TryRemove(item.ImageToOcr, out oo))
                     {
                         continue;
                     }
